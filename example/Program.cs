@@ -23,7 +23,7 @@ player.m_controlledShip.transform.forward = new Vector3(0.6f, 0f, 0.8f);
 foreach (float time in new[] { 0f, 40f })
 {
     Time.time = time;
-    Console.WriteLine($"Bow (0.6, 0, 0.8), wind at time {time}: {envMan.GetWindDir()}");
+    Console.WriteLine($"Bow {player.m_controlledShip.transform.forward}, wind at time {time}: {envMan.GetWindDir()}");
 }
 UnityEngine.Object.Destroy(plugin);
 Console.WriteLine($"Plugin destroyed, the game's wind: {envMan.GetWindDir()}");
