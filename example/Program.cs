@@ -1,4 +1,4 @@
-// The host's part: the mod loader and the game, played on the stand-ins in stubs/.
+// The host's part: the mod loader and the game, on the stand-ins in stubs/.
 using System;
 using Jotunn.Entities;
 using Jotunn.Managers;

@@ -1,4 +1,4 @@
-// A plain stand-in for the game's own classes, not the game: its rules cut to what the plugin meets.
+// A plain stand-in for the game's classes, not the game: its rules cut to the plugin's needs.
 using System.Collections.Generic;
 using UnityEngine;
 

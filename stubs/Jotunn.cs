@@ -11,7 +11,7 @@ namespace Jotunn
 {
     public static class Main
     {
-        public const string ModGuid = "jotunn.standin";
+        public const string ModGuid = "jotunn";
     }
 }
 

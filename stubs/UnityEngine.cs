@@ -10,7 +10,7 @@ public class Object
 {
     public string name;
 
-    // The engine calls Awake and OnDestroy by name, private as they are.
+    // By name, private or not, as the engine calls Awake and OnDestroy.
     internal void SendMessage(string methodName) => GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(this, null);
 
     public static void Destroy(Object obj) => obj.SendMessage("OnDestroy");
