@@ -233,8 +233,7 @@ namespace WindMasterRing
                 // The drift is the sum of two slow sines with amplitudes of 20 and 10 degrees, so
                 // the wind stays within 30 degrees of the bow. Their periods are about 52 and 134
                 // seconds. At time 0 the drift is 0 and the wind points straight along the bow.
-                forward = Quaternion.Euler(0f, smoothDrift, 0f) * forward.normalized;
-                __result = forward;
+                __result = Quaternion.Euler(0f, smoothDrift, 0f) * forward.normalized;
             }
         }
     }
