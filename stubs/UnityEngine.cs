@@ -72,8 +72,8 @@ public struct Vector3
     public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
 
     public float sqrMagnitude => x * x + y * y + z * z;
-    public Vector3 normalized => new Vector3(x / magnitude, y / magnitude, z / magnitude);
-    private float magnitude => (float)Math.Sqrt(sqrMagnitude);
+    public Vector3 normalized => DividedBy((float)Math.Sqrt(sqrMagnitude));
+    private Vector3 DividedBy(float length) => new Vector3(x / length, y / length, z / length);
 
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
